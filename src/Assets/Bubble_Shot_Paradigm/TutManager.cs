@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TutManager : MonoBehaviour
+{
+    public Image[] EntityImages;
+    public Image TutImage;
+    public Text TutText;
+    public GameObject Tut;
+    // Use this for initialization
+    void Start()
+    {
+
+        GameObject go = GameObject.FindGameObjectWithTag("GameController");
+        int tutIndex =go.GetComponent<GameManager>().Lastlevel;
+        tutIndex++;
+        var path = PlayerPrefs.GetString(tutIndex + "Res");
+        
+        Tut = Resources.Load<GameObject>("1Res");
+        GameObject tutz = Instantiate(Tut);
+        tutz.transform.SetParent(transform);
+        tutz.transform.position = gameObject.transform.position;
+          TutImage.gameObject.AddComponent<Animator>();
+        Animator Anim = TutImage.GetComponent<Animator>();
+    }
+    public void Dismiss()
+    {
+        Time.timeScale = 1;
+        gameObject.SetActive(false);
+    }
+}
