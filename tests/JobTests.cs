@@ -1,0 +1,165 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The jobs of ../shared/JOBS.md, played through the scenes as the start builds them.</summary>
+public class JobTests
+{
+    public JobTests()
+    {
+        Program.Register();
+        Time.timeScale = 1;
+        PlayerPrefs.DeleteKey("LastLevel");
+        if (XMlReader.thisobj != null) Object.Destroy(XMlReader.thisobj.gameObject);
+        XMlReader.thisobj = null;
+        Application.LoadLevel("UiStage");
+        Program.Run("wait 0");
+    }
+
+    static GameManager Game => GameObject.FindGameObjectWithTag("GameController").GetComponent<GameManager>();
+    static BubbleCtrl Bubble(string name) => GameObject.Find(name).GetComponent<BubbleCtrl>();
+    static string Scene => SceneManager.Scenes[Application.loadedLevel].name;
+
+    /// <summary>Plays the start's input lines and gives back what the screen showed.</summary>
+    static string Play(params string[] lines)
+    {
+        var screen = new System.IO.StringWriter();
+        System.Console.SetOut(screen);
+        foreach (var line in lines) Program.Run(line);
+        return screen.ToString();
+    }
+
+    [Fact]
+    public void MainMenuKeepsOneReaderScrollsAndRunsItsButtons()
+    {
+        var reader = XMlReader.thisobj;
+        Play("UiManager MainMenu");
+        Assert.Single(Object.FindObjectsOfType<XMlReader>());
+        Assert.Same(reader, XMlReader.thisobj);
+        var tile = Object.FindObjectsOfType<BackGroundTile>()[0];
+        Assert.Equal(new Vector3(640, 360, 1), tile.transform.localScale);
+        var offset = tile.offset;
+        PlayerLoop.Frame(0.5f);
+        Assert.Equal(offset + tile.speed * 0.5f, tile.Mat.GetTextureOffset("_MainTex"));
+        PlayerPrefs.SetInt("LastLevel", 2);
+        Play("UiManager ClearSave");
+        Assert.Equal(0, PlayerPrefs.GetInt("LastLevel"));
+        bool quit = false;
+        Application.quitting += () => quit = true;
+        Play("UiManager Quit");
+        Assert.True(quit);
+        Play("UiManager StartGame");
+        Assert.Equal("BubbletestGround", Scene);
+    }
+
+    [Fact]
+    public void LevelDataGivesTheLevelOfAnIdOrTheEmptyLevel()
+    {
+        Assert.Equal(6, XMlReader.thisobj.GetLevel(2).Bubbles.Count);
+        Assert.Equal(12345, XMlReader.thisobj.GetLevel(99).lvlId);
+    }
+
+    [Fact]
+    public void LevelStartBuildsTheLevelAfterTheSavedOne()
+    {
+        PlayerPrefs.SetInt("LastLevel", 1);
+        Play("UiManager StartGame");
+        Assert.Equal(6, GameObject.FindGameObjectsWithTag("Bubble").Length);
+        Assert.Equal(new Vector3(5, 7.5f, 0), GameObject.Find("2,3").transform.position);
+        Assert.Equal(BubbleCtrl.BubbleType.Purple, Bubble("2,3").BblType);
+        Assert.Equal("PurpleModel", Bubble("2,3").CurrentModel.name);
+        Assert.Equal("Level 2", Game.LevelDesc.text);
+        Assert.Equal("5", Game.Moves.text);
+        Assert.Equal(new Vector3(5, 5, -10), Camera.main.transform.position);
+    }
+
+    [Fact]
+    public void LevelStartWithoutAReaderThrows()
+    {
+        Object.Destroy(XMlReader.thisobj.gameObject);
+        XMlReader.thisobj = null;
+        var error = Assert.Throws<MissingComponentException>(() => Application.LoadLevel("BubbletestGround"));
+        Assert.Equal("No Lvl Reader Found", error.Message);
+    }
+
+    [Fact]
+    public void TapSpendsAMoveAndPopsTheBubbleAtZeroButNotWhilePaused()
+    {
+        Play("UiManager StartGame", "UiManager Pause", "1,1 OnMouseDown");
+        Assert.Equal(BubbleCtrl.BubbleType.Black, Bubble("1,1").BblType);
+        Play("UiManager Pause", "1,1 OnMouseDown");
+        Assert.Equal("4", Game.Moves.text);
+        Assert.Equal("RedModel", Bubble("1,1").CurrentModel.name);
+        Assert.Contains("sound: Explosion", Play("1,1 OnMouseDown", "1,1 OnMouseDown"));
+        var bubble = Bubble("1,1");
+        Assert.False(bubble.GetComponent<SpriteRenderer>().enabled);
+        Assert.False(bubble.GetComponent<Collider2D>().enabled);
+        Assert.True(Object.FindObjectsOfType<ParticleSystem>()[0].isPlaying);
+        Play("wait 3");
+        Assert.Null(GameObject.Find("1,1"));
+    }
+
+    [Fact]
+    public void PurpleBubbleFiresProjectilesThatHitItsNeighboursForFree()
+    {
+        Play("UiManager StartGame", "2,2 OnMouseDown");
+        Assert.Equal(4, Object.FindObjectsOfType<Projectile>().Length);
+        Play("wait 1");
+        Assert.Equal(BubbleCtrl.BubbleType.Purple, Bubble("1,2").BblType);
+        Assert.Equal(BubbleCtrl.BubbleType.Purple, Bubble("3,2").BblType);
+        Assert.Equal(0, (int)Bubble("2,3").BblType);
+        Assert.Equal("4", Game.Moves.text);
+    }
+
+    [Fact]
+    public void ClearingTheLevelWinsAndSavesTheNextLevel()
+    {
+        var screen = Play("UiManager StartGame", "2,2 OnMouseDown", "wait 1", "1,2 OnMouseDown", "wait 1", "1,1 OnMouseDown", "1,1 OnMouseDown", "wait 3");
+        Assert.Contains("open: SuccesPanel\n  sound: Succes", screen);
+        Assert.Equal(1, PlayerPrefs.GetInt("LastLevel"));
+        Play("UiManager ReloadLvl");
+        Assert.Equal("Level 2", Game.LevelDesc.text);
+    }
+
+    [Fact]
+    public void RunningOutOfMovesLoses()
+    {
+        Play("UiManager StartGame");
+        for (int i = 0; i < 5; i++) Play("1,2 OnMouseDown");
+        Assert.DoesNotContain("FailPanel", Play("wait 1"));
+        Assert.Contains("open: FailPanel\n  sound: Fail", Play("1,2 OnMouseDown"));
+        Assert.Equal(0, PlayerPrefs.GetInt("LastLevel"));
+    }
+
+    [Fact]
+    public void PauseToggles()
+    {
+        Play("UiManager StartGame", "UiManager Pause");
+        Assert.Equal(0, Time.timeScale);
+        Assert.NotNull(GameObject.Find("PausePnl"));
+        Play("UiManager Pause");
+        Assert.Equal(1, Time.timeScale);
+        Assert.Null(GameObject.Find("PausePnl"));
+        Play("1,1 OnMouseDown", "UiManager ReloadLvl");
+        Assert.Equal("5", Game.Moves.text);
+        Play("UiManager Pause", "UiManager MainMenu");
+        Assert.Equal(1, Time.timeScale);
+        Assert.Equal("UiStage", Scene);
+    }
+
+    [Fact]
+    public void TutorialOpensWhenItsFlagIsSetAndIsDismissed()
+    {
+        Play("UiManager StartGame", "GameController ShowTutorial");
+        Assert.False(Game.TutPanel.activeSelf);
+        PlayerPrefs.SetInt("1", 1);
+        Play("GameController ShowTutorial", "UiManager Pause");
+        PlayerPrefs.DeleteKey("1");
+        var tutorial = Game.TutPanel.GetComponent<TutManager>();
+        Assert.Same(tutorial.transform, GameObject.Find("1Res").transform.parent);
+        Assert.NotNull(tutorial.TutImage.GetComponent<Animator>());
+        Play("TutPanel Dismiss");
+        Assert.False(Game.TutPanel.activeSelf);
+        Assert.Equal(1, Time.timeScale);
+    }
+}
