@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -27,6 +31,15 @@ public class JobTests
         System.Console.SetOut(screen);
         foreach (var line in lines) Program.Run(line);
         return screen.ToString();
+    }
+
+    /// <summary>Plays the lines with the given working folder, where the level editor saves.</summary>
+    static string PlayIn(string folder, params string[] lines)
+    {
+        var before = Directory.GetCurrentDirectory();
+        Directory.SetCurrentDirectory(folder);
+        try { return Play(lines); }
+        finally { Directory.SetCurrentDirectory(before); }
     }
 
     [Fact]
@@ -108,6 +121,7 @@ public class JobTests
         Assert.Equal(BubbleCtrl.BubbleType.Purple, Bubble("1,2").BblType);
         Assert.Equal(BubbleCtrl.BubbleType.Purple, Bubble("3,2").BblType);
         Assert.Equal(0, (int)Bubble("2,3").BblType);
+        Assert.Equal(5, Object.FindObjectsOfType<Projectile>().Length);
         Assert.Equal("4", Game.Moves.text);
     }
 
@@ -161,5 +175,44 @@ public class JobTests
         Play("TutPanel Dismiss");
         Assert.False(Game.TutPanel.activeSelf);
         Assert.Equal(1, Time.timeScale);
+    }
+
+    [Fact]
+    public void LevelEditorWritesTheAddedLevelsToANewFile()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        Application.LoadLevel("LevelEditor");
+        var screen = PlayIn(folder, "type X 2", "type Y 1", "LevelEditor GenerateGrid", "type 2,1 3", "type LvlId 7", "type LvlMove 4",
+            "type LvlTut 7Res", "LevelEditor AddNext", "type X 1", "type Y 1", "LevelEditor GenerateGrid", "LevelEditor AddNext", "LevelEditor AddToXml");
+        Assert.Contains("File Is not There ...", screen);
+        using var file = File.OpenRead(Path.Combine(folder, "Level.xml"));
+        var levels = (List<Level>)new XmlSerializer(typeof(List<Level>)).Deserialize(file);
+        Assert.Equal(new[] { 7, 8 }, levels.Select(level => level.lvlId));
+        Assert.Equal("2,1", levels[0].Bubbles.Single().position);
+        Assert.Equal(3, levels[0].Bubbles[0].power);
+        Assert.Equal("7Res", levels[0].TutRes);
+        Assert.Empty(levels[1].Bubbles);
+    }
+
+    [Fact]
+    public void LevelEditorMergesWithTheGamesLevelDataWhichThenPlays()
+    {
+        var resources = Path.Combine(System.AppContext.BaseDirectory, "Resources");
+        var shipped = File.ReadAllText(Path.Combine(resources, "Level.xml"));
+        try
+        {
+            Application.LoadLevel("LevelEditor");
+            PlayIn(resources, "type X 1", "type Y 1", "LevelEditor GenerateGrid", "type 1,1 2", "type LvlId 4", "type LvlMove 1", "LevelEditor AddNext", "LevelEditor AddToXml");
+            PlayerPrefs.SetInt("LastLevel", 3);
+            Application.LoadLevel("BubbletestGround");
+            Play("wait 0", "1,1 OnMouseDown");
+            Assert.Equal("Level 4", Game.LevelDesc.text);
+            Assert.Equal(BubbleCtrl.BubbleType.Purple, Bubble("1,1").BblType);
+            Assert.Equal(1, XMlReader.thisobj.GetLevel(1).lvlId);
+        }
+        finally
+        {
+            File.WriteAllText(Path.Combine(resources, "Level.xml"), shipped);
+        }
     }
 }

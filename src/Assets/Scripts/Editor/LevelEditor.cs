@@ -101,7 +101,7 @@ public class LevelEditor : MonoBehaviour {
     {
         //the file must be in the correct path
         ReadFirst();        
-        using (FileStream fileStream = new FileStream("level.xml", FileMode.Truncate))
+        using (FileStream fileStream = new FileStream("Level.xml", FileMode.Truncate))
         {
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Level>));
             xmlSerializer.Serialize(fileStream, lvlList);
