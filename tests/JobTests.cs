@@ -27,7 +27,7 @@ public class JobTests
     /// <summary>Plays the start's input lines and gives back what the screen showed.</summary>
     static string Play(params string[] lines)
     {
-        var screen = new System.IO.StringWriter();
+        var screen = new StringWriter();
         System.Console.SetOut(screen);
         foreach (var line in lines) Program.Run(line);
         return screen.ToString();

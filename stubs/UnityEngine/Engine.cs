@@ -137,7 +137,8 @@ namespace UnityEngine
                     float dx = p.x - q.x, dy = p.y - q.y, r = a.radius + b.radius;
                     if (a.gameObject == b.gameObject || Physics2D.ignored.Contains((a.gameObject.layer, b.gameObject.layer)) || dx * dx + dy * dy > r * r)
                         continue;
-                    if (now.Add((a, b)) && !touching.Contains((a, b)))
+                    now.Add((a, b));
+                    if (!touching.Contains((a, b)))
                     {
                         a.gameObject.SendMessage("OnTriggerEnter2D", b);
                         b.gameObject.SendMessage("OnTriggerEnter2D", a);
@@ -167,8 +168,9 @@ namespace UnityEngine
 
         internal static void Awake(Component c)
         {
-            if (c is MonoBehaviour b && loading != null) loading.Add(b);
-            else if (c is MonoBehaviour) Send(c, "Awake");
+            if (c is not MonoBehaviour b) return;
+            if (loading != null) loading.Add(b);
+            else Send(b, "Awake");
         }
 
         internal static void Send(Component c, string message, object arg = null)
