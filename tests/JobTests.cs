@@ -117,7 +117,7 @@ public class JobTests
     {
         Play("UiManager StartGame", "2,2 OnMouseDown");
         Assert.Equal(4, Object.FindObjectsOfType<Projectile>().Length);
-        Play("wait 1");
+        PlayerLoop.Frame(0.3f);
         Assert.Equal(BubbleCtrl.BubbleType.Purple, Bubble("1,2").BblType);
         Assert.Equal(BubbleCtrl.BubbleType.Purple, Bubble("3,2").BblType);
         Assert.Equal(0, (int)Bubble("2,3").BblType);
@@ -142,6 +142,7 @@ public class JobTests
         for (int i = 0; i < 5; i++) Play("1,2 OnMouseDown");
         Assert.DoesNotContain("FailPanel", Play("wait 1"));
         Assert.Contains("open: FailPanel\n  sound: Fail", Play("1,2 OnMouseDown"));
+        Assert.DoesNotContain("sound", Play("wait 0"));
         Assert.Equal(0, PlayerPrefs.GetInt("LastLevel"));
     }
 
@@ -164,13 +165,14 @@ public class JobTests
     [Fact]
     public void TutorialOpensWhenItsFlagIsSetAndIsDismissed()
     {
+        PlayerPrefs.SetInt("LastLevel", 1);
         Play("UiManager StartGame", "GameController ShowTutorial");
         Assert.False(Game.TutPanel.activeSelf);
-        PlayerPrefs.SetInt("1", 1);
+        PlayerPrefs.SetInt("2", 1);
         Play("GameController ShowTutorial", "UiManager Pause");
-        PlayerPrefs.DeleteKey("1");
+        PlayerPrefs.DeleteKey("2");
         var tutorial = Game.TutPanel.GetComponent<TutManager>();
-        Assert.Same(tutorial.transform, GameObject.Find("1Res").transform.parent);
+        Assert.Same(tutorial.transform, GameObject.Find("2Res").transform.parent);
         Assert.NotNull(tutorial.TutImage.GetComponent<Animator>());
         Play("TutPanel Dismiss");
         Assert.False(Game.TutPanel.activeSelf);
@@ -183,7 +185,7 @@ public class JobTests
         var folder = Directory.CreateTempSubdirectory().FullName;
         Application.LoadLevel("LevelEditor");
         var screen = PlayIn(folder, "type X 2", "type Y 1", "LevelEditor GenerateGrid", "type 2,1 3", "type LvlId 7", "type LvlMove 4",
-            "type LvlTut 7Res", "LevelEditor AddNext", "type X 1", "type Y 1", "LevelEditor GenerateGrid", "LevelEditor AddNext", "LevelEditor AddToXml");
+            "type LvlTut 7Res", "LevelEditor AddNext", "type X 1", "type Y 1", "LevelEditor GenerateGrid", "LevelEditor AddNext", "LevelEditor AddToXml", "LevelEditor AddToXml");
         Assert.Contains("File Is not There ...", screen);
         using var file = File.OpenRead(Path.Combine(folder, "Level.xml"));
         var levels = (List<Level>)new XmlSerializer(typeof(List<Level>)).Deserialize(file);
@@ -192,6 +194,10 @@ public class JobTests
         Assert.Equal(3, levels[0].Bubbles[0].power);
         Assert.Equal("7Res", levels[0].TutRes);
         Assert.Empty(levels[1].Bubbles);
+        file.Dispose();
+        File.WriteAllText(file.Name, "<Level>");
+        PlayIn(folder, "LevelEditor AddToXml");
+        Assert.Equal("<Level>", File.ReadAllText(file.Name));
     }
 
     [Fact]

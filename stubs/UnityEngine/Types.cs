@@ -19,7 +19,7 @@ namespace UnityEngine
     }
     public struct Quaternion { public static Quaternion identity => default; }
 
-    public static class Time { public static float timeScale = 1, deltaTime, fixedDeltaTime = 0.02f, time; }
+    public static class Time { public static float timeScale = 1, deltaTime, time; }
 
     /// <summary>Kept as key=value lines in PlayerPrefs.txt in the working folder.</summary>
     public static class PlayerPrefs

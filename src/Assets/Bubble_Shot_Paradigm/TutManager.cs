@@ -16,7 +16,7 @@ public class TutManager : MonoBehaviour
         tutIndex++;
         var path = PlayerPrefs.GetString(tutIndex + "Res");
         
-        Tut = Resources.Load<GameObject>("1Res");
+        Tut = Resources.Load<GameObject>(tutIndex + "Res");
         GameObject tutz = Instantiate(Tut);
         tutz.transform.SetParent(transform);
         tutz.transform.position = gameObject.transform.position;

@@ -143,7 +143,7 @@ public class GameManager : MonoBehaviour
         {
             return;
         }
-        if (NumberOfMoves < 0 && GameObject.FindGameObjectsWithTag("Bubble").Length > 0)
+        if (NumberOfMoves < 0 && GameObject.FindGameObjectsWithTag("Bubble").Length > 0 && !FailPanel.activeSelf)
         {
             AudioSource.clip = Fail;
             AudioSource.Play();

@@ -20,7 +20,7 @@ public class Projectile : MonoBehaviour
         {
             return;
         }
-        transform.Translate(Direction.x * Time.fixedDeltaTime * 5, Direction.y * Time.fixedDeltaTime * 5, 0);
+        transform.Translate(Direction.x * Time.deltaTime * 5, Direction.y * Time.deltaTime * 5, 0);
 
     }
     public void OnTriggerEnter2D(Collider2D collision)

@@ -105,6 +105,7 @@ public class LevelEditor : MonoBehaviour {
         {
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Level>));
             xmlSerializer.Serialize(fileStream, lvlList);
+            lvlList.Clear();
         }
     }
     private void ReadFirst()
@@ -116,11 +117,11 @@ public class LevelEditor : MonoBehaviour {
             try
             {
                 lvlList.AddRange(OldData.Deserialize(fileStreamed) as List<Level>);
-            }catch(System.Xml.XmlException)
+            }catch(System.Xml.XmlException) when (fileStreamed.Length == 0)
             {
                 Debug.Log("File Is not There ...");
             }
-            catch (System.InvalidOperationException)
+            catch (System.InvalidOperationException) when (fileStreamed.Length == 0)
             {
                 Debug.Log("File Is not There ...");
             }
