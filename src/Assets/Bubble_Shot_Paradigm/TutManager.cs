@@ -14,14 +14,12 @@ public class TutManager : MonoBehaviour
         GameObject go = GameObject.FindGameObjectWithTag("GameController");
         int tutIndex =go.GetComponent<GameManager>().Lastlevel;
         tutIndex++;
-        var path = PlayerPrefs.GetString(tutIndex + "Res");
         
         Tut = Resources.Load<GameObject>(tutIndex + "Res");
         GameObject tutz = Instantiate(Tut);
         tutz.transform.SetParent(transform);
         tutz.transform.position = gameObject.transform.position;
           TutImage.gameObject.AddComponent<Animator>();
-        Animator Anim = TutImage.GetComponent<Animator>();
     }
     public void Dismiss()
     {

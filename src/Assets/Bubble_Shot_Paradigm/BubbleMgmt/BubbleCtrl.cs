@@ -50,18 +50,18 @@ public class BubbleCtrl : MonoBehaviour
         switch (BblType)
         {
             case BubbleType.Purple:
-                GameObject go = Instantiate(ModelCache[0], transform.position, Quaternion.identity) as GameObject;
+                GameObject go = Instantiate(ModelCache[0], transform.position, Quaternion.identity);
                 go.transform.SetParent(gameObject.transform);
                 CurrentModel = go;
                 break;
             case BubbleType.Red:
-                GameObject go1 = Instantiate(ModelCache[1], transform.position, Quaternion.identity) as GameObject;
+                GameObject go1 = Instantiate(ModelCache[1], transform.position, Quaternion.identity);
                 go1.transform.SetParent(gameObject.transform);
                 CurrentModel = go1;
 
                 break;
             case BubbleType.Black:
-                GameObject go2 = Instantiate(ModelCache[2], transform.position, Quaternion.identity) as GameObject;
+                GameObject go2 = Instantiate(ModelCache[2], transform.position, Quaternion.identity);
                 go2.transform.SetParent(gameObject.transform);
                 CurrentModel = go2;
                 break;                                                           
@@ -115,7 +115,7 @@ public class BubbleCtrl : MonoBehaviour
             ExplodingSound.Play();
             GetComponent<SpriteRenderer>().enabled = false;
             GetComponent<Collider2D>().enabled = false;
-            GameObject go = Instantiate(ParticleMan, transform.position, Quaternion.identity) as GameObject;
+            GameObject go = Instantiate(ParticleMan, transform.position, Quaternion.identity);
             go.GetComponent<ParticleSystem>().Play();
             Destroy(gameObject, 3);
         }
@@ -124,26 +124,26 @@ public class BubbleCtrl : MonoBehaviour
     {
         if (BblType == BubbleType.Purple)
         {
-            GameObject BubbleL = Instantiate(BubbleCache[0]) as GameObject;
+            GameObject BubbleL = Instantiate(BubbleCache[0]);
             BubbleL.transform.rotation = transform.rotation;
             BubbleL.GetComponent<Projectile>().Direction = new Vector2(1,0);
-            BubbleL.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+            BubbleL.transform.position = transform.position;
 
-            GameObject BubbleR = Instantiate(BubbleCache[0]) as GameObject;
+            GameObject BubbleR = Instantiate(BubbleCache[0]);
             BubbleR.GetComponent<Projectile>().Direction = new Vector2(-1, 0);
             BubbleR.transform.rotation = transform.rotation;
-            BubbleR.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+            BubbleR.transform.position = transform.position;
 
-            GameObject BubbleU = Instantiate(BubbleCache[0]) as GameObject;
+            GameObject BubbleU = Instantiate(BubbleCache[0]);
             BubbleU.transform.rotation = transform.rotation;
             BubbleU.GetComponent<Projectile>().Direction = new Vector2(0, 1);
-            BubbleU.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+            BubbleU.transform.position = transform.position;
 
 
-            GameObject BubbleD = Instantiate(BubbleCache[0]) as GameObject;
+            GameObject BubbleD = Instantiate(BubbleCache[0]);
             BubbleD.transform.rotation = transform.rotation;
             BubbleD.GetComponent<Projectile>().Direction = new Vector2(0, -1);
-            BubbleD.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+            BubbleD.transform.position = transform.position;
         }
     }
 
