@@ -16,9 +16,9 @@ public class TutManager : MonoBehaviour
         tutIndex++;
         
         Tut = Resources.Load<GameObject>(tutIndex + "Res");
-        GameObject tutz = Instantiate(Tut);
-        tutz.transform.SetParent(transform);
-        tutz.transform.position = gameObject.transform.position;
+        GameObject tutorial = Instantiate(Tut);
+        tutorial.transform.SetParent(transform);
+        tutorial.transform.position = gameObject.transform.position;
           TutImage.gameObject.AddComponent<Animator>();
     }
     public void Dismiss()

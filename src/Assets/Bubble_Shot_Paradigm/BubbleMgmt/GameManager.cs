@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class GameManager : MonoBehaviour
 {
-    #region memebrs
+    #region members
 
     public static GameManager ManagerSingleton
     {
@@ -95,9 +95,9 @@ public class GameManager : MonoBehaviour
                 by = item.transform.position.y;
             }
         }
-        var zz = (by - ay) / 2 + ay + ((bx - ax) / 2 + ax);
+        var distance = (by - ay) / 2 + ay + ((bx - ax) / 2 + ax);
        
-        Camera.main.transform.position = new Vector3((bx - ax) / 2 + ax, (by - ay) / 2 + ay, -1*zz);
+        Camera.main.transform.position = new Vector3((bx - ax) / 2 + ax, (by - ay) / 2 + ay, -1*distance);
     }
 
     #region Gameplay mechanics

@@ -63,10 +63,10 @@ public class XMlReader : MonoBehaviour
         XmlTextReader xmlReader = new XmlTextReader(fileStream);
         xmlReader.XmlResolver = null;
 
-        XmlSerializer xmlSerielizer = new XmlSerializer(typeof(List<Level>));
+        XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Level>));
 
 
-        Levels = xmlSerielizer.Deserialize(xmlReader) as List<Level>;
+        Levels = xmlSerializer.Deserialize(xmlReader) as List<Level>;
     }
     #endregion
 

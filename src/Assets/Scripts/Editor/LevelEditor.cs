@@ -87,10 +87,10 @@ public class LevelEditor : MonoBehaviour {
         List<Bubble> BubbleSetting = new List<Bubble>();
         foreach (var item in BubbleInputs)
         {
-            Bubble go = new Bubble();
-            go.position = item.name;
-            go.power = int.Parse(item.text);
-            BubbleSetting.Add(go);
+            Bubble bubble = new Bubble();
+            bubble.position = item.name;
+            bubble.power = int.Parse(item.text);
+            BubbleSetting.Add(bubble);
         }
 
 
@@ -113,10 +113,10 @@ public class LevelEditor : MonoBehaviour {
         //the file must be in the correct path
         using (FileStream fileStreamed = new FileStream("Level.xml", FileMode.OpenOrCreate))
         {
-            XmlSerializer OldData = new XmlSerializer(typeof(List<Level>));
+            XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Level>));
             try
             {
-                lvlList.AddRange(OldData.Deserialize(fileStreamed) as List<Level>);
+                lvlList.AddRange(xmlSerializer.Deserialize(fileStreamed) as List<Level>);
             }catch(System.Xml.XmlException) when (fileStreamed.Length == 0)
             {
                 Debug.Log("File Is not There ...");
