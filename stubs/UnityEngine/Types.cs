@@ -10,11 +10,16 @@ namespace UnityEngine
     public record struct Vector2(float x, float y)
     {
         public static Vector2 zero => default;
+        public static Vector2 right => new Vector2(1, 0);
+        public static Vector2 left => new Vector2(-1, 0);
+        public static Vector2 up => new Vector2(0, 1);
+        public static Vector2 down => new Vector2(0, -1);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
     }
     public record struct Vector3(float x, float y, float z)
     {
+        public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     }
     public struct Quaternion { public static Quaternion identity => default; }

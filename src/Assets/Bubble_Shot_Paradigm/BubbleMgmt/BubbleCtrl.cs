@@ -126,23 +126,23 @@ public class BubbleCtrl : MonoBehaviour
         {
             GameObject BubbleL = Instantiate(BubbleCache[0]);
             BubbleL.transform.rotation = transform.rotation;
-            BubbleL.GetComponent<Projectile>().Direction = new Vector2(1,0);
+            BubbleL.GetComponent<Projectile>().Direction = Vector2.right;
             BubbleL.transform.position = transform.position;
 
             GameObject BubbleR = Instantiate(BubbleCache[0]);
-            BubbleR.GetComponent<Projectile>().Direction = new Vector2(-1, 0);
+            BubbleR.GetComponent<Projectile>().Direction = Vector2.left;
             BubbleR.transform.rotation = transform.rotation;
             BubbleR.transform.position = transform.position;
 
             GameObject BubbleU = Instantiate(BubbleCache[0]);
             BubbleU.transform.rotation = transform.rotation;
-            BubbleU.GetComponent<Projectile>().Direction = new Vector2(0, 1);
+            BubbleU.GetComponent<Projectile>().Direction = Vector2.up;
             BubbleU.transform.position = transform.position;
 
 
             GameObject BubbleD = Instantiate(BubbleCache[0]);
             BubbleD.transform.rotation = transform.rotation;
-            BubbleD.GetComponent<Projectile>().Direction = new Vector2(0, -1);
+            BubbleD.GetComponent<Projectile>().Direction = Vector2.down;
             BubbleD.transform.position = transform.position;
         }
     }

@@ -72,7 +72,7 @@ public class LevelEditor : MonoBehaviour {
                 InputField go = Instantiate<InputField>(InputField);
                 go.transform.SetParent(gameObject.transform);
                 go.gameObject.name = i + "," + j;
-                go.transform.localScale = new Vector3(1, 1, 1);
+                go.transform.localScale = Vector3.one;
                 go.GetComponent<RectTransform>().localPosition = new Vector3(pos.x + 100 + i * 80, j * 20, 0);
 
             }
