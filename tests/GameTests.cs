@@ -6,10 +6,10 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The jobs of ../shared/JOBS.md, played through the scenes as the start builds them.</summary>
-public class JobTests
+/// <summary>The game played through the scenes as the start builds them.</summary>
+public class GameTests
 {
-    public JobTests()
+    public GameTests()
     {
         Program.Register();
         Time.timeScale = 1;
